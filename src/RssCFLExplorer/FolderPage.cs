@@ -221,6 +221,16 @@ namespace RssCFLExplorer
             MainBodyControlContainer.Visibility = Visibility.Visible;
         }
 
+        /// <summary>
+        /// Opening a dialog (AddFolder or AddFeed) plays its sbShow storyboard, and closing it plays
+        /// its sbHide storyboard, whose Completed handler brings the toolbar back.
+        /// </summary>
+        private void Dialog_IsHitTestVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
+        {
+            string name = ((bool)e.NewValue ? "sbShow" : "sbHide") + ((FrameworkElement)sender).Name;
+            ((Storyboard)this.Resources[name]).Begin(this);
+        }
+
         private void CancelNewFeed_Click(object sender, RoutedEventArgs e)
         {
             AddFeed.IsHitTestVisible = false;
@@ -332,9 +342,9 @@ namespace RssCFLExplorer
         /// navigating. FeedIndexSelected is reset to 0 because the feed came from the item, not
         /// from a list pick. The item also travels as navigation extra data to RssFeedPage.xaml.
         /// </summary>
-        void ItemSelected(object sender, Windows.SelectionChangedEventArgs e)
+        void ItemSelected(object sender, Windows::SelectionChangedEventArgs e)
         {
-            Windows.DirectManipulationListSelector dmls = (Windows.DirectManipulationListSelector)sender;
+            Windows::DirectManipulationListSelector dmls = (Windows::DirectManipulationListSelector)sender;
             Microsoft.Feeds.Interop.IFeedItem item = (Microsoft.Feeds.Interop.IFeedItem)dmls.SelectedItem;
 
             // A null selection, as when the list is cleared, is ignored.
@@ -362,9 +372,9 @@ namespace RssCFLExplorer
         /// reset to 0, the wrapped Feed and its list index are stored, and the mFeed wrapper is
         /// passed with the navigation.
         /// </summary>
-        void FeedSelected(object sender, Windows.SelectionChangedEventArgs e)
+        void FeedSelected(object sender, Windows::SelectionChangedEventArgs e)
         {
-            Windows.DirectManipulationListSelector dmls = (Windows.DirectManipulationListSelector)sender;
+            Windows::DirectManipulationListSelector dmls = (Windows::DirectManipulationListSelector)sender;
             mFeed cfeed = (mFeed)dmls.SelectedItem;
             if (cfeed != null)
             {

@@ -142,7 +142,7 @@ namespace RssCFLExplorer
             SmartCenter.SmartCenter sc = ((Window1)(Application.Current.MainWindow)).TheSmartCenter;
             System.Windows.Controls.Frame f = ((Window1)(Application.Current.MainWindow)).TheLargeViewFrame;
             // The SmartCenter instance goes along as navigation state with the page URI.
-            f.Navigate(new Uri("RssFolderDetailPage.xaml", UriKind.Relative), sc);
+            f.Navigate(new Uri("FolderPage.xaml", UriKind.Relative), sc);
         }
 
         private void GoToUnderConstruction(object sender, RoutedEventArgs e)

@@ -233,7 +233,7 @@ namespace ixvevo.BRANEREX.UI.Toolkit.Controls
                 item.IsSelected = true;
                 SelectedItem = item.Content;
                 // The event lists no removed items, and the selected container as the added one.
-                SelectionChangedEventArgs eventArgs = new SelectionChangedEventArgs(DirectManipulationListSelector.SelectionChangedEvent, new object[0], new object[] { item });
+                SelectionChangedEventArgs eventArgs = new SelectionChangedEventArgs(SelectionChangedEvent, new object[0], new object[] { item });
                 eventArgs.Source = this;
                 RaiseEvent(eventArgs);
             }
@@ -254,7 +254,7 @@ namespace ixvevo.BRANEREX.UI.Toolkit.Controls
                             SelectedItem = item.Content;
                             // In this branch the added list holds the entry's content rather than
                             // its container.
-                            SelectionChangedEventArgs eventArgs = new SelectionChangedEventArgs(DirectManipulationListSelector.SelectionChangedEvent, new object[0], new object[] { SelectedItem });
+                            SelectionChangedEventArgs eventArgs = new SelectionChangedEventArgs(SelectionChangedEvent, new object[0], new object[] { SelectedItem });
                             eventArgs.Source = this;
                             RaiseEvent(eventArgs);
                         }

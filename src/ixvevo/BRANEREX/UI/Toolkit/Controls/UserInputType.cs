@@ -1,0 +1,13 @@
+/*
+ * The kind of user input behind a selection change, reported with SelectionChanged.
+ */
+
+namespace ixvevo.BRANEREX.UI.Toolkit.Controls
+{
+	public enum UserInputType
+	{
+        Undefined,
+        MouseWheel,
+        MouseLeftButtonUp
+    }
+}
