@@ -143,12 +143,13 @@ namespace Microsoft.Feeds.Interop
 
         public object CreateSubfolder(string folderName)
         {
-            if (ExistsSubfolder(folderName))
+            string directory = System.IO.Path.Combine(_directory, folderName);
+            if (Directory.Exists(directory))
             {
                 throw new InvalidOperationException("Folder already exists: " + folderName);
             }
-            Directory.CreateDirectory(System.IO.Path.Combine(_directory, folderName));
-            return new FeedFolder(System.IO.Path.Combine(_directory, folderName), ChildPath(folderName));
+            Directory.CreateDirectory(directory);
+            return new FeedFolder(directory, ChildPath(folderName));
         }
 
         public object CreateFeed(string feedName, string feedUrl)
@@ -220,7 +221,8 @@ namespace Microsoft.Feeds.Interop
         /// </summary>
         public void Download()
         {
-            Uri uri = new Uri(Url);
+            string url = Url;
+            Uri uri = new Uri(url);
             string text;
             if (uri.IsFile)
             {
@@ -239,7 +241,7 @@ namespace Microsoft.Feeds.Interop
             {
                 throw new InvalidDataException("Not an RSS 2.0 document: " + uri);
             }
-            XElement stored = new XElement("feed", new XAttribute("url", Url), new XAttribute("link", (string)channel.Element("link") ?? ""));
+            XElement stored = new XElement("feed", new XAttribute("url", url), new XAttribute("link", (string)channel.Element("link") ?? ""));
             foreach (XElement item in channel.Elements("item"))
             {
                 stored.Add(new XElement("item",
