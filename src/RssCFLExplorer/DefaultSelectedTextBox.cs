@@ -22,7 +22,8 @@ namespace RssCFLExplorer
         protected override void OnGotFocus(RoutedEventArgs e)
         {
             SelectAll();
-            _firstFocus = true;
+            // Only a click that gives focus needs the reselect on mouse-up.
+            _firstFocus = Mouse.LeftButton == MouseButtonState.Pressed;
             base.OnGotFocus(e);
         }
 

@@ -108,12 +108,12 @@ namespace RssCFLExplorer
             if (this.Resources["ItemSelection"] != null)
             {
                 // A stored article's Link replaces the default address. IsWebUri then lets only
-                // absolute http or https addresses reach the browser, so a relative or
-                // other-scheme address leaves it unloaded.
+                // absolute http or https addresses reach the browser, so a missing, malformed,
+                // relative or other-scheme address leaves it unloaded.
                 this.Resources["ItemUrl"] = ((IFeedItem)(this.Resources["ItemSelection"])).Link;
             }
-            Uri mySourceUri = new Uri((string)(this.Resources["ItemUrl"]), UriKind.RelativeOrAbsolute);
-            if (IsWebUri(mySourceUri))
+            Uri mySourceUri;
+            if (Uri.TryCreate((string)(this.Resources["ItemUrl"]), UriKind.RelativeOrAbsolute, out mySourceUri) && IsWebUri(mySourceUri))
             {
                 RssWebBrowser.Navigate(mySourceUri);
             }
@@ -164,8 +164,8 @@ namespace RssCFLExplorer
                 // ItemUrl changes even when the link is not a web address; only the navigation is
                 // skipped then.
                 this.Resources["ItemUrl"] = item.Link;
-                Uri mySourceUri = new Uri((string)(this.Resources["ItemUrl"]), UriKind.RelativeOrAbsolute);
-                if (IsWebUri(mySourceUri))
+                Uri mySourceUri;
+                if (Uri.TryCreate((string)(this.Resources["ItemUrl"]), UriKind.RelativeOrAbsolute, out mySourceUri) && IsWebUri(mySourceUri))
                 {
                     RssWebBrowser.Navigate(mySourceUri);
                 }

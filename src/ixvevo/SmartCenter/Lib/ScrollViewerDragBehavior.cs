@@ -3,8 +3,8 @@
  * the viewer's tunnelling preview mouse events, so these handlers see each press before any child
  * does, and since none marks an event handled the children still receive it. A press records the
  * start point and the viewport-to-scrollable ratios. A move past the system drag threshold
- * captures the mouse and scrolls relative to the offset saved at that moment. Release clears that
- * state, which lives in the instance's fields for one viewer at a time.
+ * captures the mouse and scrolls relative to the offset saved at that moment. Release, or losing
+ * the capture mid-drag, clears that state, which lives in the instance's fields for one viewer at a time.
  */
 using System;
 using System.Collections.Generic;
@@ -65,6 +65,7 @@ namespace ixvevo.SmartCenter.Lib
             myScrollViewer.PreviewMouseDown += new MouseButtonEventHandler(myScrollViewer_PreviewMouseDown);
             myScrollViewer.PreviewMouseMove += new MouseEventHandler(myScrollViewer_PreviewMouseMove);
             myScrollViewer.PreviewMouseUp += new MouseButtonEventHandler(myScrollViewer_PreviewMouseUp);
+            myScrollViewer.LostMouseCapture += new MouseEventHandler(myScrollViewer_LostMouseCapture);
         }
 
         private void myScrollViewer_PreviewMouseDown(object sender, MouseButtonEventArgs e)
@@ -171,6 +172,19 @@ namespace ixvevo.SmartCenter.Lib
                     myScrollViewer.ReleaseMouseCapture();
 
                 }
+            }
+        }
+
+        private void myScrollViewer_LostMouseCapture(object sender, MouseEventArgs e)
+        {
+            // A capture lost during a drag, e.g. when the window is deactivated, ends it as a
+            // release would; a child losing its own capture does not.
+            if (e.OriginalSource == myScrollViewer && isMouseDragging == true)
+            {
+                isMouseDown = false;
+                isOffsetCaptured = false;
+                isMouseDragging = false;
+                myScrollViewer.Cursor = Cursors.Arrow;
             }
         }
     }

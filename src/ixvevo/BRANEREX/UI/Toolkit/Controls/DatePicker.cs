@@ -3,8 +3,8 @@
  * copies BeginDate and EndDate into working fields and builds the grid for the month of the
  * endpoint being picked. Clicks in DaysList reach HandleSelectionChange, which moves that
  * endpoint, pushes the other one along if the range would invert, and refreshes the day flags in
- * place; the previous and next buttons rebuild the grid for another month. Done raises
- * DatePickerClose and then writes the working range back through Uninit, while Cancel resets the
+ * place; the previous and next buttons rebuild the grid for another month. Done writes the
+ * working range back through Uninit and then raises DatePickerClose, while Cancel resets the
  * working range and closes. DateMonthConverter formats the header, and DatePickerDayItem carries
  * the per-day flags that the XAML triggers render.
  */
@@ -494,11 +494,10 @@ namespace ixvevo.BRANEREX.UI.Toolkit.Controls
 
         private void HandleDone(object sender, RoutedEventArgs e)
         {
-            // Close is raised before Uninit runs, so DatePickerClose handlers still read the
-            // previous BeginDate and EndDate; the new range is in place once RaiseEvent has
-            // returned.
-            this.RaiseEvent(new RoutedEventArgs(DatePicker.DatePickerCloseEvent, null));
+            // Uninit runs before Close is raised, so DatePickerClose handlers read the new
+            // BeginDate and EndDate.
             Uninit();
+            this.RaiseEvent(new RoutedEventArgs(DatePicker.DatePickerCloseEvent, null));
             
         }
 

@@ -229,7 +229,8 @@ namespace ixvevo.BRANEREX.UI.Toolkit.Controls
                 if (!_handlerAssigned)
                 {
                     // Dragging and inertia share this handler, so it is attached once and detached
-                    // only when an inertia run ends; a press that never moves leaves it attached.
+                    // when an inertia run ends, or on the first frame after a release that leaves
+                    // no distance to travel.
                     _handlerAssigned = true;
                     CompositionTarget.Rendering += CompositionTarget_RenderingHandler;
                 }
@@ -359,6 +360,11 @@ namespace ixvevo.BRANEREX.UI.Toolkit.Controls
                                 CompositionTarget.Rendering -= CompositionTarget_RenderingHandler;
                             }
                         }
+                        else
+                        {
+                            _handlerAssigned = false;
+                            CompositionTarget.Rendering -= CompositionTarget_RenderingHandler;
+                        }
                         break;
                     case Orientation.Vertical:
                         // Same as the horizontal case on the Y axis, spending only TargetOffset.Y.
@@ -374,6 +380,11 @@ namespace ixvevo.BRANEREX.UI.Toolkit.Controls
                                 _handlerAssigned = false;
                                 CompositionTarget.Rendering -= CompositionTarget_RenderingHandler;
                             }
+                        }
+                        else
+                        {
+                            _handlerAssigned = false;
+                            CompositionTarget.Rendering -= CompositionTarget_RenderingHandler;
                         }
                         break;
                 }
@@ -512,8 +523,8 @@ namespace ixvevo.BRANEREX.UI.Toolkit.Controls
         // Calculate x wrappingIndex relative to the center (virtual index)
         private int ComputeVritualIndex(int TrueIndex)
         { 
-            // Counts forward steps from SelectedIndex to TrueIndex, wrapping after the last child.
-            // With 5 children, SelectedIndex 3 and TrueIndex 1, it walks 3, 4, 0, 1 and returns 3.
+            // Counts forward steps from SelectedIndex to TrueIndex, wrapping after the last child,
+            // or at once from an index past it after children were removed. With 5 children, SelectedIndex 3 and TrueIndex 1, it walks 3, 4, 0, 1 and returns 3.
             // Each call is O(Count), so a wrap layout pass is O(Count²).
             int cur = SelectedIndex;
             int offset = 0;
@@ -522,7 +533,7 @@ namespace ixvevo.BRANEREX.UI.Toolkit.Controls
             {
                 offset++;
 
-                if (cur == InternalChildren.Count-1)
+                if (cur >= InternalChildren.Count-1)
                 {
                     cur = 0;
                 }
@@ -546,7 +557,7 @@ namespace ixvevo.BRANEREX.UI.Toolkit.Controls
             {
                 offset++;
 
-                if (cur == InternalChildren.Count - 1)
+                if (cur >= InternalChildren.Count - 1)
                 {
                     cur = 0;
                 }

@@ -154,6 +154,8 @@ namespace ixvevo.BRANEREX.UI.Toolkit.Controls
         {
             _userInputType = userInputType;
             this.SelectedIndex = value;
+            // Setting the same index runs no change callback, so the type is cleared here too.
+            _userInputType = UserInputType.Undefined;
         }
 
         private void DirectManipulationListSelector_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
@@ -176,7 +178,8 @@ namespace ixvevo.BRANEREX.UI.Toolkit.Controls
                 }
                 else
                 {
-                    object parent = ((FrameworkElement)e.OriginalSource).TemplatedParent;
+                    // A hit text inline is a FrameworkContentElement, which has its own TemplatedParent.
+                    object parent = e.OriginalSource is FrameworkContentElement ? ((FrameworkContentElement)e.OriginalSource).TemplatedParent : ((FrameworkElement)e.OriginalSource).TemplatedParent;
                     if (parent != null && parent.GetType() == typeof(ContentPresenter))
                     {
                         _potentialSelectedItem = ((ContentPresenter)parent).Content;
@@ -194,7 +197,9 @@ namespace ixvevo.BRANEREX.UI.Toolkit.Controls
             _startPosition = Mouse.GetPosition(this);
             _moved = false;
             // Drift is polled once per rendered frame rather than through mouse-move events, until
-            // the release handler removes this subscription.
+            // the release handler, or the render handler once the button is up, removes this
+            // subscription; removing first keeps a single one.
+            CompositionTarget.Rendering -= CompositionTarget_RenderingHandler;
             CompositionTarget.Rendering += CompositionTarget_RenderingHandler;
         }
         
@@ -301,6 +306,12 @@ namespace ixvevo.BRANEREX.UI.Toolkit.Controls
             if (Math.Abs(diff.X) > MovementThreshold || Math.Abs(diff.Y) > MovementThreshold)
             {
                 _moved = true;
+            }
+            // A release outside the control, which holds no capture, never reaches the release
+            // handler, so polling stops here once the button is up.
+            if (Mouse.LeftButton == MouseButtonState.Released)
+            {
+                CompositionTarget.Rendering -= CompositionTarget_RenderingHandler;
             }
         }
 

@@ -117,7 +117,8 @@ namespace ixvevo.BRANEREX.UI.Toolkit.Controls
                 }
                 else
                 {
-                    reference = ((FrameworkElement)e.OriginalSource).TemplatedParent;
+                    // A hit text inline is a FrameworkContentElement, which has its own TemplatedParent.
+                    reference = e.OriginalSource is FrameworkContentElement ? ((FrameworkContentElement)e.OriginalSource).TemplatedParent : ((FrameworkElement)e.OriginalSource).TemplatedParent;
                     if (reference != null && reference.GetType() == typeof(ContentPresenter))
                     {
                         _potentialSelectedItem = ((ContentPresenter)reference).Content;
@@ -134,10 +135,12 @@ namespace ixvevo.BRANEREX.UI.Toolkit.Controls
             }
 
             // The press position and a cleared move flag give the per-frame check a fresh start.
-            // That check then runs on every frame until release.
+            // That check then runs on every frame until release, or until a frame finds the button
+            // up after a release outside the control; removing first keeps a single subscription.
             _startPosition = Mouse.GetPosition(this);
             _moved = false;
 
+            CompositionTarget.Rendering -= CompositionTarget_RenderingHandler;
             CompositionTarget.Rendering += CompositionTarget_RenderingHandler;
         }
 
@@ -220,14 +223,19 @@ namespace ixvevo.BRANEREX.UI.Toolkit.Controls
             {
                 _moved = true;
             }
+            if (Mouse.LeftButton == MouseButtonState.Released)
+            {
+                CompositionTarget.Rendering -= CompositionTarget_RenderingHandler;
+            }
         }
 
         private void SetSelectedIndex()
         {
             ListBoxItem item;
-            // Before the generator has started, no containers exist, so the entry is read straight
-            // from Items, expecting the items to be ListBoxItems themselves.
-            if (Items.Count > 0 && ItemContainerGenerator.Status == GeneratorStatus.NotStarted)
+            // Before the generator has started, no containers exist, so a selected entry that is a
+            // ListBoxItem itself is read straight from Items; otherwise the walk below finds no
+            // container yet and Loaded applies the selection again.
+            if (SelectedIndex >= 0 && SelectedIndex < Items.Count && ItemContainerGenerator.Status == GeneratorStatus.NotStarted && Items[SelectedIndex] is ListBoxItem)
             {
                 item = Items[SelectedIndex] as ListBoxItem;
                 item.IsSelected = true;

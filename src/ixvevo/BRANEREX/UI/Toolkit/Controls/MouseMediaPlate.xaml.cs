@@ -87,6 +87,8 @@ namespace ixvevo.BRANEREX.UI.Toolkit.Controls
             {
                 if ((bool)e.NewValue)
                 {
+                    // The level in effect before muting, whether dragged or set in markup or code.
+                    master._originalVolume = (double)master.GetAnimationBaseValue(MouseMediaPlate.VolumeProperty);
                     DoubleAnimation tmpAnimation = new DoubleAnimation(0, new Duration(TimeSpan.FromMilliseconds(250)));
                     master.BeginAnimation(MouseMediaPlate.VolumeProperty, tmpAnimation);
                 }
@@ -115,7 +117,7 @@ namespace ixvevo.BRANEREX.UI.Toolkit.Controls
         private double _xLoc;
         /// <summary>
         /// Nullable so that null can act as the signal above. Set to the default Volume in the
-        /// constructor and to each dragged value.
+        /// constructor, to each dragged value and to the volume in effect when muting.
         /// </summary>
         private double? _originalVolume;
 

@@ -1,7 +1,8 @@
 /*
  * Holds the pickable SpinnerItem elements of a popup and mirrors them into the spinnerScrollPanel
  * declared in the markup. Assigning a new DomainValues collection runs DomainValuesChangedHandler,
- * which replaces the panel's children with the collection's items in order. The constructor
+ * which replaces the panel's children with the collection's items in order, and again whenever
+ * items are added to or removed from that collection. The constructor
  * assigns one, so each popup gets its own collection rather than the shared default. Reset hands
  * off to the panel, and IsOpenConverter maps a boolean to Visible or Collapsed.
  */
@@ -11,6 +12,7 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.ComponentModel;
 using System.Collections.ObjectModel;
+using System.Collections.Specialized;
 
 namespace ixvevo.BRANEREX.UI.Toolkit.Controls
 {
@@ -71,22 +73,33 @@ namespace ixvevo.BRANEREX.UI.Toolkit.Controls
         #region Property Changed Handlers
 
         /// <summary>
-        /// Runs only when the DomainValues reference changes; items later added to or removed from
-        /// the same collection are not copied here. Clearing first keeps items of the previous
-        /// collection out of the panel. A null new value leaves the panel as it was.
+        /// Runs when the DomainValues reference changes, and through DomainValuesCollectionChanged
+        /// when items are added to or removed from the collection. Clearing first keeps items of the
+        /// previous collection out of the panel. A null new value leaves the panel as it was.
         /// </summary>
         private static void DomainValuesChangedHandler(DependencyObject o, DependencyPropertyChangedEventArgs e)
         {
             SpinnerPopup popup = o as SpinnerPopup;
+            ObservableCollection<SpinnerItem> oldValues = e.OldValue as ObservableCollection<SpinnerItem>;
             ObservableCollection<SpinnerItem> domainValues = e.NewValue as ObservableCollection<SpinnerItem>;
+            if (popup != null && oldValues != null)
+            {
+                oldValues.CollectionChanged -= popup.DomainValuesCollectionChanged;
+            }
             if (popup != null && domainValues != null)
             {
+                domainValues.CollectionChanged += popup.DomainValuesCollectionChanged;
                 popup.spinnerScrollPanel.Children.Clear();
                 for (int i = 0; i < domainValues.Count; i++)
                 {
                     popup.spinnerScrollPanel.Children.Add(domainValues[i]);
                 }
             }
+        }
+
+        private void DomainValuesCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
+        {
+            DomainValuesChangedHandler(this, new DependencyPropertyChangedEventArgs(DomainValuesProperty, sender, sender));
         }
 
         #endregion

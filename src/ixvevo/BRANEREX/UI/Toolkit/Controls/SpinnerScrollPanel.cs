@@ -3,7 +3,7 @@
  * whole rows. ScrollTop is the strip's pixel offset, and a two-way binding to the panel's own
  * SelectedIndex keeps the two in step, with the selected item one row below the top. A left press
  * captures the mouse and hooks CompositionTarget.Rendering, where each frame moves ScrollTop by
- * the pointer's travel. Release starts a throw toward a row-aligned target that eases in over
+ * the pointer's travel. Release, or losing the capture, starts a throw toward a row-aligned target that eases in over
  * later frames. Both phases share that single frame handler, and each ScrollTop change re-runs
  * arrange, which places items by Index.
  */
@@ -51,6 +51,7 @@ namespace ixvevo.BRANEREX.UI.Toolkit.Controls
             
             MouseLeftButtonDown += new MouseButtonEventHandler(SpinnerScrollPanel_MouseLeftButtonDown);
             MouseLeftButtonUp += new MouseButtonEventHandler(SpinnerScrollPanel_MouseLeftButtonUp);
+            LostMouseCapture += new MouseEventHandler(SpinnerScrollPanel_LostMouseCapture);
 
             // ScrollTop is the target and SelectedIndex the source, converted with this panel as
             // parameter. Dragging therefore updates SelectedIndex, and setting SelectedIndex moves
@@ -126,6 +127,16 @@ namespace ixvevo.BRANEREX.UI.Toolkit.Controls
         private void SpinnerScrollPanel_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
             stopDragging();
+        }
+
+        private void SpinnerScrollPanel_LostMouseCapture(object sender, MouseEventArgs e)
+        {
+            // A capture lost before the release, e.g. to another window, ends the drag as the
+            // release would; a child losing its own capture does not.
+            if (e.OriginalSource == this)
+            {
+                stopDragging();
+            }
         }
         
 
