@@ -4,7 +4,8 @@
  * does, and since none marks an event handled the children still receive it. A press records the
  * start point and the viewport-to-scrollable ratios. A move past the system drag threshold
  * captures the mouse and scrolls relative to the offset saved at that moment. Release, or losing
- * the capture mid-drag, clears that state, which lives in the instance's fields for one viewer at a time.
+ * the capture mid-drag, clears that state, which lives in the instance's fields for one viewer at
+ * a time.
  */
 using System;
 using System.Collections.Generic;

@@ -524,7 +524,8 @@ namespace ixvevo.BRANEREX.UI.Toolkit.Controls
         private int ComputeVritualIndex(int TrueIndex)
         { 
             // Counts forward steps from SelectedIndex to TrueIndex, wrapping after the last child,
-            // or at once from an index past it after children were removed. With 5 children, SelectedIndex 3 and TrueIndex 1, it walks 3, 4, 0, 1 and returns 3.
+            // or at once from an index past it after children were removed. With 5 children,
+            // SelectedIndex 3 and TrueIndex 1, it walks 3, 4, 0, 1 and returns 3.
             // Each call is O(Count), so a wrap layout pass is O(Count²).
             int cur = SelectedIndex;
             int offset = 0;

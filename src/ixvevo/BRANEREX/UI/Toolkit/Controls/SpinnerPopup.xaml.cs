@@ -2,9 +2,9 @@
  * Holds the pickable SpinnerItem elements of a popup and mirrors them into the spinnerScrollPanel
  * declared in the markup. Assigning a new DomainValues collection runs DomainValuesChangedHandler,
  * which replaces the panel's children with the collection's items in order, and again whenever
- * items are added to or removed from that collection. The constructor
- * assigns one, so each popup gets its own collection rather than the shared default. Reset hands
- * off to the panel, and IsOpenConverter maps a boolean to Visible or Collapsed.
+ * items are added to or removed from that collection. The constructor assigns one, so each popup
+ * gets its own collection rather than the shared default. Reset hands off to the panel, and
+ * IsOpenConverter maps a boolean to Visible or Collapsed.
  */
 using System;
 using System.Windows;

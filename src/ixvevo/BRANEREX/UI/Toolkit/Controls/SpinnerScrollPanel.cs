@@ -3,9 +3,9 @@
  * whole rows. ScrollTop is the strip's pixel offset, and a two-way binding to the panel's own
  * SelectedIndex keeps the two in step, with the selected item one row below the top. A left press
  * captures the mouse and hooks CompositionTarget.Rendering, where each frame moves ScrollTop by
- * the pointer's travel. Release, or losing the capture, starts a throw toward a row-aligned target that eases in over
- * later frames. Both phases share that single frame handler, and each ScrollTop change re-runs
- * arrange, which places items by Index.
+ * the pointer's travel. Release, or losing the capture, starts a throw toward a row-aligned
+ * target that eases in over later frames. Both phases share that single frame handler, and each
+ * ScrollTop change re-runs arrange, which places items by Index.
  */
 using System;
 using System.Windows.Controls;

@@ -2,8 +2,8 @@
  * Provides a media panel whose Volume (0 to 100, default 50) is driven by dragging across a
  * 200-unit-wide canvas and by muting, plus converters that turn the volume into a knob offset and
  * gradient stops. Muting animates Volume to 0 over 250 ms, and unmuting animates it back to
- * _originalVolume, which the constructor, every drag and each mute update. The drag handler clears that field
- * before it cancels a mute, so no restore animation overrides the user's new setting. The
+ * _originalVolume, which the constructor, every drag and each mute update. The drag handler clears
+ * that field before it cancels a mute, so no restore animation overrides the user's new setting. The
  * converters are one-way: ConvertBack always returns null.
  */
 using System;
