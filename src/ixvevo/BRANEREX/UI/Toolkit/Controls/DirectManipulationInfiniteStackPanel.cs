@@ -521,16 +521,16 @@ namespace ixvevo.BRANEREX.UI.Toolkit.Controls
 
         #region Helper methods
         // Calculate x wrappingIndex relative to the center (virtual index)
-        private int ComputeVritualIndex(int TrueIndex)
+        private int ComputeVirtualIndex(int trueIndex)
         { 
-            // Counts forward steps from SelectedIndex to TrueIndex, wrapping after the last child,
+            // Counts forward steps from SelectedIndex to trueIndex, wrapping after the last child,
             // or at once from an index past it after children were removed. With 5 children,
-            // SelectedIndex 3 and TrueIndex 1, it walks 3, 4, 0, 1 and returns 3.
+            // SelectedIndex 3 and trueIndex 1, it walks 3, 4, 0, 1 and returns 3.
             // Each call is O(Count), so a wrap layout pass is O(Count²).
             int cur = SelectedIndex;
             int offset = 0;
 
-            while(cur != TrueIndex)
+            while(cur != trueIndex)
             {
                 offset++;
 
@@ -547,7 +547,7 @@ namespace ixvevo.BRANEREX.UI.Toolkit.Controls
             return offset;
         }
         // Calculate x wrappingIndex relative to the center (virtual index) using selectedIndex param
-        private int ComputeVritualIndex(int trueIndex, int selectedIndex)
+        private int ComputeVirtualIndex(int trueIndex, int selectedIndex)
         {
             // Same walk starting from the given index. OnSelectedIndexChanged uses it because the
             // property already holds the new value when the callback runs.
@@ -691,7 +691,7 @@ namespace ixvevo.BRANEREX.UI.Toolkit.Controls
                 {
 
                     // Compute element's virtual index (distance from center)
-                    int offset = ComputeVritualIndex(i);
+                    int offset = ComputeVirtualIndex(i);
 
                     // If we're exceeding the wrapping index, it's time to do some wrapping things
                     if (offset >= _wrapIndex)
@@ -732,7 +732,7 @@ namespace ixvevo.BRANEREX.UI.Toolkit.Controls
             // Used when everything fits: the row is centred as a block, e.g. width 600 and three
             // 100-wide children start at 300 - 150 = 150. LocationOffset is not applied, and no
             // drag starts in this mode.
-            double _position = _centerPoint - InternalChildren.Count * _w * .50;
+            double position = _centerPoint - InternalChildren.Count * _w * .50;
 
             for (int i = 0; i < InternalChildren.Count; ++i)
             {
@@ -740,7 +740,7 @@ namespace ixvevo.BRANEREX.UI.Toolkit.Controls
 
                 if (element != null)
                 {
-                    element.Arrange(new Rect(_position + i * _w, 0, _w, _panelHeight));
+                    element.Arrange(new Rect(position + i * _w, 0, _w, _panelHeight));
                 }
             }
         }
@@ -753,7 +753,7 @@ namespace ixvevo.BRANEREX.UI.Toolkit.Controls
                 {
 
                     // Compute element's virtual index (distance from center)
-                    int offset = ComputeVritualIndex(i);
+                    int offset = ComputeVirtualIndex(i);
 
                     // If we're exceeding the wrapping index, it's time to do some wrapping things
                     if (offset * _h + _offsetCenterPoint > _panelHeight)
@@ -787,7 +787,7 @@ namespace ixvevo.BRANEREX.UI.Toolkit.Controls
         private void DoNonWrappingVerticalLayout()
         {
             // Same centred block as the horizontal case, on the vertical axis.
-            double _position = _centerPoint - InternalChildren.Count * _h * .50;
+            double position = _centerPoint - InternalChildren.Count * _h * .50;
 
             for (int i = 0; i < InternalChildren.Count; ++i)
             {
@@ -795,7 +795,7 @@ namespace ixvevo.BRANEREX.UI.Toolkit.Controls
 
                 if (element != null)
                 {
-                    element.Arrange(new Rect(0, _position + i * _h, _panelWidth, _h));
+                    element.Arrange(new Rect(0, position + i * _h, _panelWidth, _h));
                 }
             }
         }
@@ -823,7 +823,7 @@ namespace ixvevo.BRANEREX.UI.Toolkit.Controls
                 // index to the old one. With 7 children (_wrapIndex 4), old 1 and new 3 give 5
                 // steps, more than 4, so the new element is 2 ahead and TargetOffset grows by 2 ×
                 // _w; old 3 and new 1 give 2 steps, and TargetOffset shrinks by 2 × _w.
-                offset = panel.ComputeVritualIndex(previousIndex, newIndex);
+                offset = panel.ComputeVirtualIndex(previousIndex, newIndex);
 
                 switch (panel.Orientation)
                 {
