@@ -157,16 +157,13 @@ namespace RssCFLExplorer
     /// Reads Link from an IFeed. A value of any other type fails the cast, and the converter
     /// returns null.
     /// </summary>
-    public class RssAAAAConverter : IValueConverter
+    public class RssLinkConverter : IValueConverter
     {
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             try
             {
-                String aiaia = ((IFeed)value).Link;
-
-                return aiaia;
-                
+                return ((IFeed)value).Link;
             }
             catch
             {
@@ -186,7 +183,7 @@ namespace RssCFLExplorer
     public class mItem
     {
         private String _Name;
-        private String _FrmFeed;
+        private String _FromFeed;
         private String _url;
 
         public mItem() { }
@@ -199,8 +196,8 @@ namespace RssCFLExplorer
 
         public String FromFeed
         {
-            get { return _FrmFeed; }
-            set { _FrmFeed = value; }
+            get { return _FromFeed; }
+            set { _FromFeed = value; }
         }
         
         public String Url
