@@ -96,18 +96,10 @@ namespace RssCFLExplorer
             // does nothing.
             set
             {
-                string a = value;
                 if (_folder == null)
                 {
-                    IFeedsManager feedsManager = null;
-                    IFeedFolder folder = null;
-                    {
-                        feedsManager = new FeedsManagerClass();
-                        folder = (IFeedFolder)feedsManager.RootFolder;
-                    }
-                    {
-                        _folder = folder;
-                    }
+                    IFeedsManager feedsManager = new FeedsManagerClass();
+                    _folder = (IFeedFolder)feedsManager.RootFolder;
                 }
             }
         }
@@ -120,19 +112,19 @@ namespace RssCFLExplorer
                 {
                     _AllItems = new ObservableCollection<IFeedItem>();
                     IFeedItem first = null;
-                    IEnumerator<IFeed> feedsToDownLoad = FeedsInFolder(_folder).GetEnumerator();
-                    while (feedsToDownLoad.MoveNext())
+                    IEnumerator<IFeed> feeds = FeedsInFolder(_folder).GetEnumerator();
+                    while (feeds.MoveNext())
                     {
-                        IFeed feed = feedsToDownLoad.Current;
+                        IFeed feed = feeds.Current;
                         // count is reset for each feed and tested after the insert, so a feed
                         // contributes at most 51 items: the 51st insert makes count 51, which
                         // exceeds 50 and stops that feed. Which items are taken follows the feed's
                         // own enumeration order, not the merged date order.
                         int count = 0;
-                        IEnumerator Items = ((IFeedsEnum)(feed.Items)).GetEnumerator();
-                        while (Items.MoveNext())
+                        IEnumerator enumerator = ((IFeedsEnum)(feed.Items)).GetEnumerator();
+                        while (enumerator.MoveNext())
                         {
-                            IFeedItem item = (IFeedItem)Items.Current;
+                            IFeedItem item = (IFeedItem)enumerator.Current;
                             if (first != null)
                             {
                                 // Each new item goes before the first existing item with an
@@ -142,8 +134,6 @@ namespace RssCFLExplorer
                                 int index = _AllItems.Count;
                                 foreach (IFeedItem item2 in _AllItems)
                                 {
-                                    var date1 = item.PubDate;
-                                    var date2 = item2.PubDate;
                                     if (item.PubDate > item2.PubDate)
                                     {
                                         index = _AllItems.IndexOf(item2);
@@ -179,10 +169,10 @@ namespace RssCFLExplorer
                     // Wraps every feed reachable from this folder, including those in nested
                     // folders, in the order of the breadth-first walk.
                     _AllFeeds = new ObservableCollection<mFeed>();
-                    IEnumerator feedsToDownLoad = FeedsInFolder(_folder).GetEnumerator();
-                    while (feedsToDownLoad.MoveNext())
+                    IEnumerator feeds = FeedsInFolder(_folder).GetEnumerator();
+                    while (feeds.MoveNext())
                     {
-                        IFeed feed = (IFeed)feedsToDownLoad.Current;
+                        IFeed feed = (IFeed)feeds.Current;
                         mFeed newFeed = new mFeed();
                         newFeed.Feed = feed;
                         newFeed.Name = feed.Name;
@@ -195,28 +185,28 @@ namespace RssCFLExplorer
                 return _AllFeeds;
             }
         }
-        private ObservableCollection<mFeed> _files;
+        private ObservableCollection<mFeed> _feeds;
         public ObservableCollection<mFeed> Feeds
         {
             get
             {
-                if (_files == null)
+                if (_feeds == null)
                 {
                     // Unlike AllFeeds, this lists only feeds directly in this folder, and their
                     // item lists stay unbuilt until read.
-                    _files = new ObservableCollection<mFeed>();
+                    _feeds = new ObservableCollection<mFeed>();
                     IFeed feed;
-                    IEnumerator Items = ((IFeedsEnum)(_folder.Feeds)).GetEnumerator();
-                    while (Items.MoveNext())
+                    IEnumerator enumerator = ((IFeedsEnum)(_folder.Feeds)).GetEnumerator();
+                    while (enumerator.MoveNext())
                     {
-                        feed = (IFeed)Items.Current;
+                        feed = (IFeed)enumerator.Current;
                         mFeed newFeed = new mFeed();
                         newFeed.Feed = feed;
                         newFeed.Name = feed.Name;
-                        _files.Add(newFeed);
+                        _feeds.Add(newFeed);
                     }
                 }
-                return _files;
+                return _feeds;
             }
         }
         private ObservableCollection<Folder> _subFolders;
@@ -231,10 +221,10 @@ namespace RssCFLExplorer
                     // the store.
                     _subFolders = new ObservableCollection<Folder>();
                     IFeedFolder subfolder;
-                    IEnumerator Items = ((IFeedsEnum)(_folder.Subfolders)).GetEnumerator();
-                    while (Items.MoveNext())
+                    IEnumerator enumerator = ((IFeedsEnum)(_folder.Subfolders)).GetEnumerator();
+                    while (enumerator.MoveNext())
                     {
-                        subfolder = (IFeedFolder)Items.Current;
+                        subfolder = (IFeedFolder)enumerator.Current;
                         Folder newFolder = new Folder();
                         newFolder._folder = subfolder;
                         newFolder.Name = subfolder.Name;

@@ -37,10 +37,10 @@ namespace RssCFLExplorer
                 if (_items == null)
                 {
                     _items = new ObservableCollection<IFeedItem>();
-                    System.Collections.IEnumerator Items = ((IFeedsEnum)(_feed.Items)).GetEnumerator();
-                    while (Items.MoveNext())
+                    System.Collections.IEnumerator enumerator = ((IFeedsEnum)(_feed.Items)).GetEnumerator();
+                    while (enumerator.MoveNext())
                     {
-                        IFeedItem item = (IFeedItem)Items.Current;
+                        IFeedItem item = (IFeedItem)enumerator.Current;
                         if (first != null)
                         {
                             // This is an insertion sort by PubDate, descending. The scan stops at
@@ -51,8 +51,6 @@ namespace RssCFLExplorer
                             int index = _items.Count;
                             foreach (IFeedItem item2 in _items)
                             {
-                                var date1 = item.PubDate;
-                                var date2 = item2.PubDate;
                                 if (item.PubDate > item2.PubDate)
                                 {
                                     index = _items.IndexOf(item2);
