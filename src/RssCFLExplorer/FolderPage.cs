@@ -16,7 +16,7 @@ using System.Windows.Media.Effects;
 using System.Windows.Media.Animation;
 using System.Windows.Shapes;
 
-using Windows = ixvevo.BRANEREX.UI.Toolkit.Controls;
+using Toolkit = ixvevo.BRANEREX.UI.Toolkit.Controls;
 
 namespace RssCFLExplorer
 {
@@ -54,19 +54,16 @@ namespace RssCFLExplorer
 
         private void FolderPageLoaded(object sender, RoutedEventArgs e)
         {
-            TreeView folder = FolderTree as TreeView;
-
             // Marks the tree's current item (the first entry of its default view) as selected so
             // the page opens with a folder chosen; an empty tree gives null and nothing is
             // selected.
-            Folder f = (Folder)folder.Items.CurrentItem;
+            Folder f = (Folder)FolderTree.Items.CurrentItem;
             if (f != null) f.IsSelected = true;
         }
 
         //user want to go to previous page
         private void GoBack(object sender, RoutedEventArgs e)
         {
-            SmartCenter.SmartCenter sc = (Application.Current.MainWindow as Window1).TheSmartCenter;
             Frame f = (Application.Current.MainWindow as Window1).TheLargeViewFrame;
 
             // Going back only when the frame has history avoids the exception GoBack throws on an
@@ -88,7 +85,6 @@ namespace RssCFLExplorer
             else
                 (Application.Current.MainWindow as Window1).HideDetail = true;
 
-            SmartCenter.SmartCenter sc = (Application.Current.MainWindow as Window1).TheSmartCenter;
             Frame f = (Application.Current.MainWindow as Window1).TheLargeViewFrame;
             f.Refresh();
         }
@@ -191,7 +187,7 @@ namespace RssCFLExplorer
                     {
                         // After creation, the frame refresh rebuilds the page so the new folder
                         // appears in the tree.
-                        Microsoft.Feeds.Interop.IFeedFolder subFolder = (Microsoft.Feeds.Interop.IFeedFolder)parentFolder.CreateSubfolder(subFolderPath);
+                        parentFolder.CreateSubfolder(subFolderPath);
 
                         AddFolder.IsHitTestVisible = false;
 
@@ -342,9 +338,9 @@ namespace RssCFLExplorer
         /// navigating. FeedIndexSelected is reset to 0 because the feed came from the item, not
         /// from a list pick. The item also travels as navigation extra data to RssFeedPage.xaml.
         /// </summary>
-        void ItemSelected(object sender, Windows::SelectionChangedEventArgs e)
+        void ItemSelected(object sender, Toolkit::SelectionChangedEventArgs e)
         {
-            Windows::DirectManipulationListSelector dmls = (Windows::DirectManipulationListSelector)sender;
+            Toolkit::DirectManipulationListSelector dmls = (Toolkit::DirectManipulationListSelector)sender;
             Microsoft.Feeds.Interop.IFeedItem item = (Microsoft.Feeds.Interop.IFeedItem)dmls.SelectedItem;
 
             // A null selection, as when the list is cleared, is ignored.
@@ -372,9 +368,9 @@ namespace RssCFLExplorer
         /// reset to 0, the wrapped Feed and its list index are stored, and the mFeed wrapper is
         /// passed with the navigation.
         /// </summary>
-        void FeedSelected(object sender, Windows::SelectionChangedEventArgs e)
+        void FeedSelected(object sender, Toolkit::SelectionChangedEventArgs e)
         {
-            Windows::DirectManipulationListSelector dmls = (Windows::DirectManipulationListSelector)sender;
+            Toolkit::DirectManipulationListSelector dmls = (Toolkit::DirectManipulationListSelector)sender;
             mFeed cfeed = (mFeed)dmls.SelectedItem;
             if (cfeed != null)
             {

@@ -127,7 +127,6 @@ namespace RssCFLExplorer
 
         private void GoBack(object sender, RoutedEventArgs e)
         {
-            SmartCenter.SmartCenter sc = ((Window1)(Application.Current.MainWindow)).TheSmartCenter;
             System.Windows.Controls.Frame f = ((Window1)(Application.Current.MainWindow)).TheLargeViewFrame;
             // Frame.GoBack throws when there is no back entry, so the call is made only when
             // history exists.
@@ -147,7 +146,6 @@ namespace RssCFLExplorer
 
         private void GoToUnderConstruction(object sender, RoutedEventArgs e)
         {
-            SmartCenter.SmartCenter sc = ((Window1)(Application.Current.MainWindow)).TheSmartCenter;
         }
 
         private void ItemSelected(object sender, ixvevo.BRANEREX.UI.Toolkit.Controls.SelectionChangedEventArgs e)

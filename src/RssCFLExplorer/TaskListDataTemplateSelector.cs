@@ -12,7 +12,7 @@ namespace RssCFLExplorer
     {
         public override DataTemplate SelectTemplate(object item, DependencyObject container)
         {
-            Frame f = ((Window1)(Application.Current.MainWindow)).TheLargeViewFrame as Frame;
+            Frame f = ((Window1)(Application.Current.MainWindow)).TheLargeViewFrame;
             Page p = (Page)f.Content;
 
             DataTemplate dt = null;
