@@ -50,10 +50,10 @@ namespace ixvevo.SmartCenter.Lib
             List<FrameworkElement> ie = Helpers.FindDownInTree((Visual)listBox, new Helpers.FinderMatchType(typeof(System.Windows.Controls.ScrollViewer), true));
             if (ie.Count > 0)
             {
-                ScrollViewer myCanvas = ie[0] as ScrollViewer; //There should be only one...
-                if (myCanvas != null)
+                ScrollViewer scrollViewer = ie[0] as ScrollViewer; //There should be only one...
+                if (scrollViewer != null)
                 {
-                    return myCanvas;
+                    return scrollViewer;
                 }
             }
             return null;

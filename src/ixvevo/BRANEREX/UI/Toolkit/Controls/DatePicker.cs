@@ -264,7 +264,7 @@ namespace ixvevo.BRANEREX.UI.Toolkit.Controls
                 DateTime addDate = buttonDate.AddDays(buttonNumber);
                 // A day is in range when it lies between the working begin and end, both
                 // inclusive; the comparison uses full DateTime values, so the time of day counts.
-                if (addDate.CompareTo(_currentBeginDate) >= 0 && (addDate.CompareTo(_currentEndDate) <= 0 || addDate.CompareTo(_currentEndDate) < 0))
+                if (addDate.CompareTo(_currentBeginDate) >= 0 && addDate.CompareTo(_currentEndDate) <= 0)
                 {
                     isInSelectedRange = true;
                 }
@@ -342,7 +342,7 @@ namespace ixvevo.BRANEREX.UI.Toolkit.Controls
             {
 
                 DateTime addDate = buttonDate.AddDays(buttonNumber);
-                if (addDate.CompareTo(_currentBeginDate) >= 0 && (addDate.CompareTo(_currentEndDate) <= 0 || addDate.CompareTo(_currentEndDate) < 0))
+                if (addDate.CompareTo(_currentBeginDate) >= 0 && addDate.CompareTo(_currentEndDate) <= 0)
                 {
                     isInSelectedRange = true;
                 }

@@ -393,15 +393,14 @@ namespace ixvevo.BRANEREX.UI.Toolkit.Controls
         /// </summary>
         /// <param name="Item">The item in question.</param>
         /// <returns>The index of the specified item.</returns>
-        public int IndexOf(object Item)
+        public int IndexOf(object item)
         {
             // Linear scan comparing by reference (== on object) that returns the first match or
             // -1; an equal but distinct object is not found.
             int i = 0;
-            bool fCaughtIt = false;
-            while (!fCaughtIt && i < this.Items.Count)
+            while (i < this.Items.Count)
             {
-                if (this.Items[i] == Item)
+                if (this.Items[i] == item)
                 {
                     return i;
                 }

@@ -29,9 +29,9 @@ namespace ixvevo.BRANEREX.UI.Toolkit.Controls
         /// </summary>
         public DirectManipulationSpinnerListSelector()
         {
-            this.PreviewMouseLeftButtonDown += new MouseButtonEventHandler(DirectManipulationListSelector_MouseLeftButtonDown);
-            this.PreviewMouseLeftButtonUp += new MouseButtonEventHandler(DirectManipulationListSelector_MouseLeftButtonUp);
-            this.MouseWheel += new MouseWheelEventHandler(DirectManipulationListSelector_MouseWheel);
+            this.PreviewMouseLeftButtonDown += new MouseButtonEventHandler(DirectManipulationSpinnerListSelector_MouseLeftButtonDown);
+            this.PreviewMouseLeftButtonUp += new MouseButtonEventHandler(DirectManipulationSpinnerListSelector_MouseLeftButtonUp);
+            this.MouseWheel += new MouseWheelEventHandler(DirectManipulationSpinnerListSelector_MouseWheel);
 
             CompositionTarget_RenderingHandler = new EventHandler(CompositionTarget_Rendering);
             this.Loaded += new RoutedEventHandler(DirectManipulationSpinnerListSelector_Loaded);
@@ -52,7 +52,7 @@ namespace ixvevo.BRANEREX.UI.Toolkit.Controls
         /// the user) moves to the previous entry and a negative one to the next. A Delta of 0
         /// changes nothing.
         /// </summary>
-        void DirectManipulationListSelector_MouseWheel(object sender, MouseWheelEventArgs e)
+        void DirectManipulationSpinnerListSelector_MouseWheel(object sender, MouseWheelEventArgs e)
         {
             if (IsPopUpOpen)
             {
@@ -101,7 +101,7 @@ namespace ixvevo.BRANEREX.UI.Toolkit.Controls
         /// finally the templated parent of the element actually hit, taking its Content. Anything
         /// else clears the candidate, so the release selects nothing.
         /// </summary>
-        void DirectManipulationListSelector_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        void DirectManipulationSpinnerListSelector_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             if (IsItemItsOwnContainerOverride(e.Source))
             {
@@ -148,7 +148,7 @@ namespace ixvevo.BRANEREX.UI.Toolkit.Controls
         /// A release counts as a tap only if the press hit an entry and the pointer never travelled
         /// past MovementThreshold in between.
         /// </summary>
-        void DirectManipulationListSelector_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
+        void DirectManipulationSpinnerListSelector_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
 
             if (!_moved && _potentialSelectedItem != null)

@@ -144,10 +144,10 @@ namespace ixvevo.BRANEREX.UI.Toolkit.Controls
                     _originalVolume = null;
                     VolumeMuted = false;
                 }
-                Canvas tmpParrent = ((sender as Button).Parent as Canvas);
+                Canvas track = (sender as Button).Parent as Canvas;
                 // 133 is the template's canvas width, so x maps linearly to 0..100: x 66.5 gives
                 // 50, and positions off the canvas are clamped below.
-                MouseMediaPlateUC.Volume = (e.GetPosition(tmpParrent)).X / 133.0 * 100.0;
+                MouseMediaPlateUC.Volume = e.GetPosition(track).X / 133.0 * 100.0;
                 if (MouseMediaPlateUC.Volume < 0)
                 {
                     MouseMediaPlateUC.Volume = 0;

@@ -25,8 +25,7 @@ namespace ixvevo.BRANEREX.UI.Toolkit.Controls
         /// <returns></returns>
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            double tmp = (double)value;
-            double newVolume = tmp / 100.0;
+            double newVolume = (double)value / 100.0;
             // 15 is half the 30-pixel button width. Volume 50 gives 66.5 − 15 = 51.5, and 0 to 100
             // spans −15 to 118.
             return (newVolume * 133.0 - 15.0);

@@ -43,13 +43,13 @@ namespace ixvevo.BRANEREX.UI.Toolkit.Controls
         /// is playing; determine the state of the play button
         /// </summary>
         public static readonly DependencyProperty IsPlayingProperty =
-           DependencyProperty.Register("IsPlaying", typeof(Boolean), typeof(MediaPlate), new PropertyMetadata((bool)true));
+           DependencyProperty.Register("IsPlaying", typeof(Boolean), typeof(MediaPlate), new PropertyMetadata(true));
 
         /// <summary>
         /// value of volume; default is 50
         /// </summary>
         public static readonly DependencyProperty VolumeProperty =
-           DependencyProperty.Register("Volume", typeof(Double), typeof(MediaPlate), new PropertyMetadata((Double)50.00));
+           DependencyProperty.Register("Volume", typeof(Double), typeof(MediaPlate), new PropertyMetadata(50.00));
 
         /// <summary>
         /// volune muted or not
@@ -117,12 +117,12 @@ namespace ixvevo.BRANEREX.UI.Toolkit.Controls
                 {
                     // The level in effect before muting, whether dragged or set in markup or code.
                     mp._originalVolume = (double)mp.GetAnimationBaseValue(MediaPlate.VolumeProperty);
-                    DoubleAnimation da = new DoubleAnimation((double)0.0, new Duration(TimeSpan.FromMilliseconds(250)));
+                    DoubleAnimation da = new DoubleAnimation(0.0, new Duration(TimeSpan.FromMilliseconds(250)));
                     mp.BeginAnimation(MediaPlate.VolumeProperty, da);
                 }
-                else if (mp != null && mp._originalVolume != null)
+                else
                 {
-                    DoubleAnimation da = new DoubleAnimation((double)(mp._originalVolume), new Duration(TimeSpan.FromMilliseconds(250)));
+                    DoubleAnimation da = new DoubleAnimation((double)mp._originalVolume, new Duration(TimeSpan.FromMilliseconds(250)));
                     mp.BeginAnimation(MediaPlate.VolumeProperty, da);
                 }
             }
@@ -187,13 +187,13 @@ namespace ixvevo.BRANEREX.UI.Toolkit.Controls
                 // becomes 0.
                 double delta = e.GetPosition(c).X;
                 Volume = (delta / 200) * 100;
-                if (Volume < (double)0.0)
+                if (Volume < 0.0)
                 {
-                    Volume = (double)0.0;
+                    Volume = 0.0;
                 }
-                else if (Volume > (double)100.0)
+                else if (Volume > 100.0)
                 {
-                    Volume = (double)100.0;
+                    Volume = 100.0;
                 }
                 // Every drag position becomes the level that a later unmute returns to.
                 _originalVolume = Volume;
