@@ -158,12 +158,12 @@ namespace SmartCenter
         public static HSLColor ToHSL(Color rgb)
         {
 
-            System.Drawing.Color souce = System.Drawing.Color.FromArgb(System.Convert.ToInt32(rgb.A), System.Convert.ToInt32(rgb.R), System.Convert.ToInt32(rgb.G), System.Convert.ToInt32(rgb.B));
+            System.Drawing.Color source = System.Drawing.Color.FromArgb(System.Convert.ToInt32(rgb.A), System.Convert.ToInt32(rgb.R), System.Convert.ToInt32(rgb.G), System.Convert.ToInt32(rgb.B));
             // GetHue gives degrees and the other two give 0–1; each is scaled to 0–255 and
             // rounded. Example: pure red gives hue 0, saturation 255 and lightness 127.5, which
             // rounds to the even value 128. One hue step is about 1.41 degrees, so hue precision
             // is lost.
-            return HSLColor.FromAhsl(souce.A, System.Convert.ToByte((souce.GetHue()/360)*255), System.Convert.ToByte((souce.GetSaturation()/1)*255), System.Convert.ToByte((souce.GetBrightness()/1)*255));
+            return HSLColor.FromAhsl(source.A, System.Convert.ToByte((source.GetHue()/360)*255), System.Convert.ToByte((source.GetSaturation()/1)*255), System.Convert.ToByte((source.GetBrightness()/1)*255));
         }
 
         public static Color FromHSL(HSLColor hsl)

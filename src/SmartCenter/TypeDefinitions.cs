@@ -334,8 +334,8 @@ namespace SmartCenter
         {
             _touch = new TouchClass();
             _touch.State = msgtouch;
-            _touch.FirstPoint = new Point((int)((int)wparampoint << 16 >> 16), (int)((int)wparampoint >> 16));
-            _touch.SecondPoint = new Point((int)((int)lparampoint << 16 >> 16), (int)((int)lparampoint >> 16));
+            _touch.FirstPoint = new Point((int)wparampoint << 16 >> 16, (int)wparampoint >> 16);
+            _touch.SecondPoint = new Point((int)lparampoint << 16 >> 16, (int)lparampoint >> 16);
             _touch.Valid = true;
         }
 
@@ -788,26 +788,22 @@ namespace SmartCenter
 
     public class RequestEventArgs : EventArgs
     {
-
-        /// <summary>
-        /// Its property is named Message but holds a RequestClass.
-        /// </summary>
-        private RequestClass _message = null;
+        private RequestClass _request = null;
 
         public RequestEventArgs()
         {
-            _message = new RequestClass();
+            _request = new RequestClass();
         }
 
-        public RequestClass Message
+        public RequestClass Request
         {
             get
             {
-                return _message;
+                return _request;
             }
             set
             {
-                _message = value;
+                _request = value;
             }
         }
     }
