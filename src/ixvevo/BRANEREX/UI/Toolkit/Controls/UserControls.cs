@@ -185,8 +185,8 @@ namespace ixvevo.BRANEREX.UI.Toolkit.Controls
                 // X relative to the canvas maps linearly onto 0–100 over its 200 units: X = 50
                 // gives 25, X = 250 gives 125 and is clamped to 100 below, and a negative X
                 // becomes 0.
-                double delta = e.GetPosition(c).X;
-                Volume = (delta / 200) * 100;
+                double x = e.GetPosition(c).X;
+                Volume = (x / 200) * 100;
                 if (Volume < 0.0)
                 {
                     Volume = 0.0;
